@@ -18,6 +18,7 @@ public class BackgroundParallax : MonoBehaviour
     {
         // Scrolls the texture with the player's velocity, so the background drifts only while the
         // player moves.
-        bg.mainTextureOffset += player.velocity * speed * Time.deltaTime;
+        if (player)
+            bg.mainTextureOffset += player.velocity * speed * Time.deltaTime;
     }
 }

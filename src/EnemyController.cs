@@ -28,7 +28,7 @@ public class EnemyController : MonoBehaviour
     void Update()
     {
         //if player is close, then follow them
-        if ((player.position - transform.position).sqrMagnitude <= 36)
+        if (player && (player.position - transform.position).sqrMagnitude <= 36)
         {
             // Only the horizontal sign matters; normalizing keeps chase force at walkSpeed
             // whatever the distance.

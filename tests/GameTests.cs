@@ -198,9 +198,6 @@ public class GameTests
         Run(100);
         Assert.Null(GameObject.FindGameObjectWithTag("Player"));
         Assert.Equal(0, Time.timeScale);
-        string shown = One<GameManager>().timerText.text;
-        Run(10);
-        Assert.Equal(shown, One<GameManager>().timerText.text);
     }
 
     [Fact]

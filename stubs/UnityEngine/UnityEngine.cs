@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine, which is not on these machines and is not rebuilt: only the
-// members that the game's scripts and the example host call, with a plain frame loop, 2D movement
-// without gravity or collision response, circle contacts, plain UI values and scene loading.
+// members that the game's scripts and the example host call, with a plain frame loop.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,6 +9,10 @@ namespace UnityEngine
 {
     public class Object
     {
+        // As in the engine, a destroyed object, or a part of one, is false and can't be read.
+        public static implicit operator bool(Object o) => o is not null && EngineLoop.objects.Contains(o as GameObject ?? ((Component)o).gameObject);
+        internal T Alive<T>(T value) => this ? value : throw new InvalidOperationException(GetType().Name + " was destroyed");
+
         public static void Destroy(GameObject obj)
         {
             EngineLoop.objects.Remove(obj);
@@ -54,7 +57,7 @@ namespace UnityEngine
         }
 
         public bool activeSelf => active;
-        internal bool live => active && EngineLoop.objects.Contains(this);
+        internal bool live => active && this;
         public void SetActive(bool value) => active = value;
 
         public T AddComponent<T>() where T : Component, new()
@@ -90,7 +93,7 @@ namespace UnityEngine
         // World position; a child keeps its offset from its parent.
         public Vector3 position
         {
-            get { return parent == null ? local : parent.position + local; }
+            get { return Alive(parent == null ? local : parent.position + local); }
             set { local = parent == null ? value : value - parent.position; }
         }
 
@@ -109,7 +112,8 @@ namespace UnityEngine
 
     public class Rigidbody2D : Component
     {
-        public Vector2 velocity;
+        Vector2 speed;
+        public Vector2 velocity { get => Alive(speed); set => speed = value; }
         public void AddForce(Vector2 force) => velocity = velocity + force * Time.deltaTime;
     }
 
@@ -340,7 +344,6 @@ namespace UnityEngine.SceneManagement
         public static void AddScene(string name, Action build) => builders[name] = build;
         public static Scene GetActiveScene() => active;
 
-        // Drops every object of the scene, then builds the named one.
         public static void LoadScene(string sceneName)
         {
             EngineLoop.Clear();
