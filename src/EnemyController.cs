@@ -69,10 +69,10 @@ public class EnemyController : MonoBehaviour
             eyeR.SetActive(true);
             eyeL.SetActive(false);
         }
-        // Turns wheels by distance over circumference: 2.5132742 is 2π·0.4, so moving 0.4π units
+        // Turns wheels by distance over their 2π·0.4 circumference, so moving 0.4π units
         // gives half a turn, 180 degrees.
-        wheelL.transform.Rotate(Vector3.forward, (-change.x * 360) / (2.5132742f));
-        wheelR.transform.Rotate(Vector3.forward, (-change.x * 360) / (2.5132742f));
+        wheelL.transform.Rotate(Vector3.forward, (-change.x * 360) / (2 * Mathf.PI * 0.4f));
+        wheelR.transform.Rotate(Vector3.forward, (-change.x * 360) / (2 * Mathf.PI * 0.4f));
         lastPos = transform.position;
     }
 
